@@ -56,41 +56,41 @@ namespace Plugin
                 .Enrich.WithProperty("ReleaseVersion", Consts.ReleaseVersion)
                 .Enrich.WithProperty("ReleaseType", Consts.ReleaseType)
                 .WriteTo.Http(Consts.ElkUrl)
-                .WriteTo.Sentry(item =>
+                .WriteTo.Sentry(options =>
                 {
-                    item.Dsn = Consts.SentryDsn;
+                    options.Dsn = Consts.SentryDsn;
 
-                    item.SendDefaultPii = true;
-                    item.StackTraceMode = Sentry.StackTraceMode.Enhanced;
-                    item.MaxBreadcrumbs = 100;
-                    item.Environment = Consts.ReleaseType;
-                    item.Release = Consts.ReleaseVersion;
+                    options.SendDefaultPii = true;
+                    options.StackTraceMode = Sentry.StackTraceMode.Enhanced;
+                    options.MaxBreadcrumbs = 100;
+                    options.Environment = Consts.ReleaseType;
+                    options.Release = Consts.ReleaseVersion;
 
-                    item.MinimumBreadcrumbLevel = LogEventLevel.Information;
-                    item.MinimumEventLevel = LogEventLevel.Warning;
+                    options.MinimumBreadcrumbLevel = LogEventLevel.Information;
+                    options.MinimumEventLevel = LogEventLevel.Warning;
 
-                    item.DefaultTags.Add("ProjectName", Consts.ProjectName);
-                    item.DefaultTags.Add("SourceName", Consts.SourceName);
-                    item.DefaultTags.Add("ReleaseVersion", Consts.ReleaseVersion);
-                    item.DefaultTags.Add("ReleaseType", Consts.ReleaseType);
+                    options.DefaultTags.Add("ProjectName", Consts.ProjectName);
+                    options.DefaultTags.Add("SourceName", Consts.SourceName);
+                    options.DefaultTags.Add("ReleaseVersion", Consts.ReleaseVersion);
+                    options.DefaultTags.Add("ReleaseType", Consts.ReleaseType);
 
-                    AddIikoTags(item);
+                    AddIikoTags(options);
                 })
                 .WriteTo.IikoSink()
                 .CreateLogger();
         }
 
-        private static void AddIikoTags(Sentry.Serilog.SentrySerilogOptions item)
+        private static void AddIikoTags(Sentry.Serilog.SentrySerilogOptions options)
         {
             var hostTerminal = PluginContext.Operations.GetHostTerminal();
 
-            item.DefaultTags.Add("TerminalId", hostTerminal.Id.ToString());
-            item.DefaultTags.Add("TerminalName", hostTerminal.Name);
+            options.DefaultTags.Add("TerminalId", hostTerminal.Id.ToString());
+            options.DefaultTags.Add("TerminalName", hostTerminal.Name);
 
             var hostRestaurant = PluginContext.Operations.GetHostRestaurant();
 
-            item.DefaultTags.Add("RestaurantName", hostRestaurant.Name);
-            item.DefaultTags.Add("DepartmentCode", hostRestaurant.DepartmentCode);
+            options.DefaultTags.Add("RestaurantName", hostRestaurant.Name);
+            options.DefaultTags.Add("DepartmentCode", hostRestaurant.DepartmentCode);
         }
 
         /// <summary>
